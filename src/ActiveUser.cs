@@ -12,7 +12,7 @@ namespace VersaPadService
     /// <summary>
     /// Handlers receive the affected user and which session change occurred.
     /// </summary>
-    public delegate void LoginChangedelegate(ActiveUser user, UserChangeType type);
+    public delegate void LoginChangeDelegate(ActiveUser user, UserChangeType type);
 
     public class ActiveUser
     {

@@ -14,7 +14,7 @@ namespace VersaPadService
         /// </summary>
         public static bool ServiceStartFlag = false;
 
-        public static event LoginChangedelegate LoginChangeEvent;
+        public static event LoginChangeDelegate LoginChangeEvent;
 
         private static ActiveUser m_LastUser;
 
