@@ -26,12 +26,10 @@ namespace VersaPadService
             // when WMI looks it up by name.
             base.Commit(savedState);
 
-            ConnectionOptions m_connOptions = null;
+            ConnectionOptions connOptions = new ConnectionOptions();
+            connOptions.Impersonation = ImpersonationLevel.Impersonate;
 
-            m_connOptions = new ConnectionOptions();
-            m_connOptions.Impersonation = ImpersonationLevel.Impersonate;
-
-            ManagementScope theScope = new ManagementScope(@"root\CIMV2", m_connOptions);
+            ManagementScope theScope = new ManagementScope(@"root\CIMV2", connOptions);
             theScope.Connect();
 
             // The WMI path quotes the name set in InitializeComponent, so a service name
